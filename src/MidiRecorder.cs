@@ -1,0 +1,26 @@
+/*
+ * Empty component: Start and Update have no bodies, so attaching it adds no behaviour.
+ */
+using UnityEngine;
+using AudioSynthesis;
+using AudioSynthesis.Bank;
+using AudioSynthesis.Sequencer;
+using AudioSynthesis.Synthesis;
+using AudioSynthesis.WaveForms;
+using AudioSynthesis.WaveForms.Channels;
+using AudioSynthesis.Util;
+using AudioSynthesis.Midi.Event;
+using NAudio.Midi;
+
+public class MidiRecorder : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

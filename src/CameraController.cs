@@ -1,6 +1,5 @@
 using UnityEngine;
 using HedgehogTeam.EasyTouch;
-using UnityEngine.Animations;
 
 public class CameraController : MonoBehaviour
 {

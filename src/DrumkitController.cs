@@ -65,7 +65,7 @@ public class DrumkitController : MonoBehaviour, DrumkitControllerCallback
                 }
                 break;
             case "ScoreScene":
-                animationController = gameObject.GetComponent<Drumkt2DAnimationController>();
+                animationController = gameObject.GetComponent<BeatpadAnimationController>();
                 break;
         }
     }

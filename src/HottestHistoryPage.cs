@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using Lean.Localization;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
+using XDrum.Language;
 
 #region json data format
 [Serializable]

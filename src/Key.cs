@@ -1,9 +1,7 @@
-using DanielLochner.Assets.SimpleScrollSnap;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using XDrum.LocalSong;
 
 public class Key : MonoBehaviour
 {

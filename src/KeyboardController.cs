@@ -10,7 +10,6 @@ using AudioSynthesis.Midi;
 using UnityEngine.UI;
 using NAudio;
 using NAudio.Midi;
-using AudioSynthesis.Midi.Event;
 
 public class KeyboardController : MonoBehaviour {
     public const int TOP_KEYBOARD_CHANNEL=0;

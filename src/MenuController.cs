@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AudioSynthesis.Midi;
-using Firebase.Extensions;
 using Lean.Localization;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -6,7 +6,6 @@
  * drives the blink from timer. Closing the panel passes the tempo to the recorder when it is
  * recording.
  */
-using Lean.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -6,10 +6,6 @@ using AudioSynthesis;
 using AudioSynthesis.Bank;
 using AudioSynthesis.Sequencer;
 using AudioSynthesis.Synthesis;
-using AudioSynthesis.WaveForms;
-using AudioSynthesis.WaveForms.Channels;
-using AudioSynthesis.Util;
-using AudioSynthesis.Midi.Event;
 using NAudio.Midi;
 
 public class MidiRecorder : MonoBehaviour {

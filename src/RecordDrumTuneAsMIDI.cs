@@ -156,7 +156,8 @@ public class RecordDrumTuneAsMIDI : MonoBehaviour,IRecordOut
             mec.AddTrack(_topPianoEventList);
         if(_bottomPianoEventList.Count!=0)
             mec.AddTrack(_bottomPianoEventList);
-        MidiFile.Export(dir + "/" + fileName, mec);
+        mec.PrepareForExport();
+        NAudio.Midi.MidiFile.Export(dir + "/" + fileName, mec);
         Debug.Log("Record Export结束");
     }
     public void startRecord()

@@ -8,12 +8,11 @@
  */
 using System;
 using Firebase.RemoteConfig;
-using Item;
 using Lean.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ScoreModeMenuController : MenuController, IItemLoadListener
+public class ScoreModeMenuController : MenuController, Item.IItemLoadListener
 {
     /// <summary>
     /// Default playback speed. The slider holds speed minus 0.5, so 0.95 places it at 0.45.
@@ -272,7 +271,7 @@ public class ScoreModeMenuController : MenuController, IItemLoadListener
         }
     }
 
-    public void OnBeforeLoadSong(Item.Item item)
+    public void OnBeforeLoadSong(Item item)
     {
         Debug.Log("on score mode song item clicked");
         mScoreController.SetCurrentSong(item);

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 
-using AOT;
 
 namespace SoundPlugin
 {

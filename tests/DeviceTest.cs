@@ -24,7 +24,8 @@ public abstract class DeviceTest : IDisposable
         Host.Reset();
         SQLiteSingleton.Release();
         SoundFactory.FreeAllSoundPlayer();
-        Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(new System.Collections.Generic.Dictionary<string, object>());
+        Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
+        MainMenuController.firebaseReady = false;
         UnityEngine.XR.ARFoundation.ARSubsystemManager.Reset();
         Application.logMessageReceived += OnLog;
     }
@@ -54,7 +55,7 @@ public abstract class DeviceTest : IDisposable
         Application.logMessageReceived -= OnLog;
         Host.Reset();
         SQLiteSingleton.Release();
-        foreach (string name in new[] { "DEVICE_PERSISTENT_DATA_PATH", "DEVICE_NETWORK", "DEVICE_LANGUAGE", "DEVICE_SCREEN", "DEVICE_PERMISSION", "DEVICE_AR", "DEVICE_SDK_INT" })
+        foreach (string name in new[] { "DEVICE_PERSISTENT_DATA_PATH", "DEVICE_NETWORK", "DEVICE_LANGUAGE", "DEVICE_SCREEN", "DEVICE_PERMISSION", "DEVICE_AR", "DEVICE_SDK_INT", "FIREBASE_REMOTE_CONFIG", "http_proxy" })
         {
             Environment.SetEnvironmentVariable(name, null);
         }

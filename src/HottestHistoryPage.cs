@@ -128,7 +128,7 @@ public class HottestHistoryPage : MonoBehaviour
             try
             {
                 hottest.name = hottest.name.Replace("-", "+");
-                hottest.name = hottest.name.Replace("_", "+");
+                hottest.name = hottest.name.Replace("_", "/");
                 int mod4 = hottest.name.Length % 4;
                 if (mod4 > 0)
                 {

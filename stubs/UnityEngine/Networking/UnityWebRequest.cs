@@ -64,6 +64,9 @@ namespace UnityEngine.Networking
                 var request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method;
                 if (timeout > 0) request.Timeout = request.ReadWriteTimeout = timeout * 1000;
+                // Mono reads http_proxy once a process; the device's setting is read at each use.
+                string proxy = Environment.GetEnvironmentVariable("http_proxy");
+                request.Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy);
                 HttpWebResponse response;
                 try
                 {

@@ -45,6 +45,12 @@ public abstract class DeviceTest : IDisposable
 
     protected string[] Sounds { get { return Log.Where(l => l.StartsWith("SoundEngine: ")).ToArray(); } }
 
+    /// <summary>The store's billing stand-in answers unpaid; only test code sets it paid.</summary>
+    protected static void SetPaid(bool paid)
+    {
+        typeof(Billing.BillingStore).GetField("subscribed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, paid);
+    }
+
     protected void AssertNoErrors()
     {
         Assert.Empty(Log.Where(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")));

@@ -35,11 +35,6 @@ public class InstrumentTests : DeviceTest
             .Where(r => r.gameObject.name == "Tag").Select(r => r.sprite.name));
     }
 
-    static void SetPaid(bool paid)
-    {
-        typeof(Billing.BillingStore).GetField("subscribed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
-    }
-
     // ------------------------------------------------------------------ job 4: drums
 
     [Fact]

@@ -32,11 +32,6 @@ public class MenuTests : DeviceTest
 
     static string Scene() { return SceneManager.GetActiveScene().name; }
 
-    static void SetPaid(bool paid)
-    {
-        typeof(Billing.BillingStore).GetField("subscribed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
-    }
-
     /// <summary>The app started after the given number of earlier launches; the remote config
     /// fetch is given a moment.</summary>
     static void Launch(int launchesBefore)

@@ -148,11 +148,6 @@ public class SongsTests : DeviceTest
         return "hotlist.example/walkband/get_hot?type=" + type + "&language=en&pn=" + page + "&ps=15";
     }
 
-    static void SetPaid(bool paid)
-    {
-        typeof(Billing.BillingStore).GetField("subscribed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
-    }
-
     [Fact]
     public void SongsTabListsThePublishedSongsWithTagsLocksAndAdMarksAndPlaysABuiltInSong()
     {

@@ -33,11 +33,6 @@ public class SoundAndStoreTests : DeviceTest
         Assert.Contains("SoundEngine: LoadMidiPlayer channel 9 bank 128 program 2", Sounds);
     }
 
-    static void SetPaid(bool paid)
-    {
-        typeof(Billing.BillingStore).GetField("subscribed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
-    }
-
     [Fact]
     public void UnpaidStoreLocksVipSongsAndDownloadedInstruments()
     {

@@ -120,7 +120,6 @@ static class B
         var scrollRect = Add<ScrollRect>(parent, "Scroll View");
         GameObject viewport = Go("Viewport", scrollRect.gameObject);
         content = Add<ContentSizeFitter>(viewport, "Content");
-        scrollRect.viewport = (RectTransform)viewport.transform;
         scrollRect.content = (RectTransform)content.transform;
         return scrollRect;
     }

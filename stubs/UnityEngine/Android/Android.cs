@@ -9,7 +9,6 @@ namespace UnityEngine.Android
     public struct Permission
     {
         public const string ExternalStorageRead = "android.permission.READ_EXTERNAL_STORAGE";
-        public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
 
         internal static readonly HashSet<string> granted = new HashSet<string>();
 

@@ -69,19 +69,7 @@ namespace UnityEngine
 
         public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
 
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
-
         public IEnumerable<KeyValuePair<string, object>> Parameters { get { return parameters; } }
-
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            state = stateName;
-            stateTime = normalizedTime * Length(stateName);
-        }
 
         public void PlayInFixedTime(string stateName, int layer, float fixedTime)
         {

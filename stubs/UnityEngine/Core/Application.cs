@@ -36,8 +36,6 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-        public static bool isPlaying { get { return true; } }
-
         internal static string Setting(string name, string fallback)
         {
             string v = Environment.GetEnvironmentVariable(name);

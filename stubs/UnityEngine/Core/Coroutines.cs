@@ -46,10 +46,6 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
 
-        public float progress { get { return done ? 1f : 0f; } }
-
-        public bool allowSceneActivation = true;
-
         internal void Complete() { done = true; }
     }
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public static void Log(object message, Object context) { Log(message); }
 
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-
         public static void LogWarning(object message) { Write(LogType.Warning, Text(message), ""); }
 
         public static void LogWarning(object message, Object context) { LogWarning(message); }

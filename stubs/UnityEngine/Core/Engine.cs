@@ -377,11 +377,6 @@ namespace UnityEngine
             invokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(e => e.owner == (object)owner && e.method == method);
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.ToList())
@@ -491,7 +486,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name) { tag = src.tag };
             g.activeSelfFlag = src.activeSelfFlag;
             map[src] = g;
             var st = (RectTransform)src.transform;
@@ -500,9 +495,6 @@ namespace UnityEngine
             gt.localRotation = st.localRotation;
             gt.localScale = st.localScale;
             gt.sizeDelta = st.sizeDelta;
-            gt.anchorMin = st.anchorMin;
-            gt.anchorMax = st.anchorMax;
-            gt.pivot = st.pivot;
             map[st] = gt;
             foreach (Component c in src.components)
             {

@@ -10,10 +10,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return Engine.keysDown.Contains(key); }
 
-        public static bool GetKey(KeyCode key) { return Engine.keysDown.Contains(key); }
-
         public static float GetAxis(string axisName) { return 0f; }
-
-        public static int touchCount { get { return 0; } }
     }
 }

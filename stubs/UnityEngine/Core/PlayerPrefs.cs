@@ -65,25 +65,6 @@ namespace UnityEngine
             return v is double d ? (float)d : defaultValue;
         }
 
-        public static void SetString(string key, string value) { Set(key, value); }
-
-        public static string GetString(string key) { return GetString(key, ""); }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            return Get(key) as string ?? defaultValue;
-        }
-
         public static bool HasKey(string key) { return Get(key) != null; }
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate)
-            {
-                if (Values().Remove(key)) File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
-            }
-        }
-
-        public static void Save() { }
     }
 }

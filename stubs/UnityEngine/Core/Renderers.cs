@@ -28,8 +28,6 @@ namespace UnityEngine
         [SerializeField] Material m_Material;
 
         public Material material { get { return m_Material; } set { m_Material = value; } }
-
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -54,11 +52,5 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D { }
 
-    public class AudioClip : Object { }
-
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip;
-        public float volume = 1f;
-    }
+    public class AudioSource : Behaviour { }
 }

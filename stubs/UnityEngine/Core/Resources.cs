@@ -8,7 +8,5 @@ namespace UnityEngine
             GameObject prefab;
             return Engine.resources.TryGetValue(path, out prefab) ? prefab : null;
         }
-
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 }

@@ -7,14 +7,6 @@ namespace UnityEngine
 
         public static float deltaTime { get { return Engine.deltaTime; } }
 
-        public static float unscaledDeltaTime { get { return Engine.deltaTime; } }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float realtimeSinceStartup { get { return Engine.RealTime; } }
-
-        public static int frameCount { get { return Engine.frameCount; } }
-
-        public static float timeScale { get; set; } = 1f;
     }
 }

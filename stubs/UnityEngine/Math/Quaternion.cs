@@ -29,8 +29,6 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis) { return AxisAngle(axis, angle); }
-
         public static Quaternion Euler(float x, float y, float z)
         {
             return AxisAngle(Vector3.up, y) * AxisAngle(Vector3.right, x) * AxisAngle(Vector3.forward, z);
@@ -153,8 +151,6 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -176,12 +172,6 @@ namespace UnityEngine
             float wa = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
             float wb = (float)(Math.Sin(t * theta) / Math.Sin(theta));
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return (float)(Math.Acos(d) * 2.0 * 180.0 / Math.PI);
         }
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { sceneName = name; }
 
         public string name { get { return sceneName; } }
-
-        public bool isLoaded { get { return sceneName == Engine.ActiveSceneName; } }
     }
 
     public static class SceneManager

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-
-        public float fillAmount = 1f;
     }
 
     public class Text : MaskableGraphic
@@ -28,8 +26,6 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-
-        public int fontSize = 14;
     }
 
     public class Outline : MonoBehaviour { }

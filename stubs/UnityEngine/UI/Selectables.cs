@@ -84,7 +84,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue;
         public float maxValue = 1f;
-        public bool wholeNumbers;
         [SerializeField] float m_Value;
 
         public float value
@@ -93,17 +92,10 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.RoundToInt(v);
                 if (m_Value == v) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
             }
-        }
-
-        public float normalizedValue
-        {
-            get { return maxValue == minValue ? 0f : (m_Value - minValue) / (maxValue - minValue); }
-            set { this.value = minValue + value * (maxValue - minValue); }
         }
     }
 
@@ -113,7 +105,6 @@ namespace UnityEngine.UI
         public class ScrollEvent : UnityEvent<float> { }
 
         public ScrollEvent onValueChanged = new ScrollEvent();
-        public float size = 0.2f;
         [SerializeField] float m_Value = 1f;
 
         public float value
@@ -155,12 +146,8 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
         public Scrollbar verticalScrollbar;
-        public bool vertical = true;
-        public bool horizontal;
         [SerializeField] float m_VerticalNormalizedPosition = 1f;
-        [SerializeField] float m_HorizontalNormalizedPosition;
 
         /// <summary>1 is the top, 0 the bottom; the vertical scrollbar follows it.</summary>
         public float verticalNormalizedPosition
@@ -171,12 +158,6 @@ namespace UnityEngine.UI
                 m_VerticalNormalizedPosition = Mathf.Clamp01(value);
                 if (verticalScrollbar != null) verticalScrollbar.value = m_VerticalNormalizedPosition;
             }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_HorizontalNormalizedPosition; }
-            set { m_HorizontalNormalizedPosition = Mathf.Clamp01(value); }
         }
     }
 }

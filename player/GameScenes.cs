@@ -652,10 +652,10 @@ static partial class Scenes
         measure.AddComponent<MeasureLine>();
         measure.AddComponent<Image>().sprite = B.Sp("measure_line");
         scores.MeasureLinePrefab = Host.MakePrefab(measure);
-        GameObject explosion = B.Go("BallExplotion");
+        GameObject explosion = B.Go("BallExplotion", scores.gameObject);
         explosion.AddComponent<Image>().sprite = B.Sp("explosion");
         B.Animator(explosion, "Idle", "Explode");
-        scores.BallExplotionPrefab = Host.MakePrefab(explosion);
+        scores.BallExplotionPrefab = explosion;
 
         var pool = B.Add<NoteScorePool>(g.canvas, "NoteScorePool");
         GameObject note = B.Go("NoteScore");

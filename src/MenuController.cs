@@ -215,7 +215,7 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
             drumkitController.recordController.startRecord();
             Button_Record.image.sprite = suspendSprite;
             Button_Record.transform.Find("Time").gameObject.SetActive(true);
-            StartCoroutine(RecordTime());//开始录制时间
+            StartCoroutine("RecordTime");//开始录制时间
         }
     }
 

@@ -65,7 +65,7 @@ public class SongInfoDB
             {
                 IDbCommand cmnd = DataBank.SqliteHelper.getInstance().getDbCommand();
                 cmnd.CommandText = "select " + listKey[i] + " from " + TABLE_NAME;
-                cmnd.ExecuteReader();
+                cmnd.ExecuteReader().Close();
                 Debug.LogWarning(TAG + " key已经存在 ");
             }
             catch (Exception e)

@@ -163,6 +163,9 @@ public class MidiTests : DeviceTest
         Assert.Equal("00:00", Txt(Rec + "/Time").text);
         Do("wait 1.1");
         Assert.Equal("00:01", Txt(Rec + "/Time").text);
+        // A take cancelled and a new one started at once: one timer counts.
+        Do("wait 0.4", "click " + Rec, "click " + Save + "CancelBtn", "click " + Rec, "wait 1.7");
+        Assert.Equal("00:01", Txt(Rec + "/Time").text);
         // Closing the tempo panel while recording records the tempo.
         Do("click " + Bpm, "slide " + BpmPanel + "/BPMBG/Slider 0.5", "click " + BpmPanel, "click " + Rec);
         Assert.Equal("record_over", SpriteOf(Rec));
@@ -309,6 +312,7 @@ public class MidiTests : DeviceTest
 
         Do("down DrumKit2D/Snare", "up DrumKit2D/Snare");
         Assert.Equal("1", Txt(Menu + "ScorePanel/Score").text);
+        Assert.Equal(new Color(0.87f, 0.62f, 0.58f), Go("Canvas/ScoreLane/BallExplotion").GetComponent<Image>().color);
         Until(() => Go("Canvas/ScoreLane/TargetRect").GetComponent<Image>().color.a > 0.4f, 0.5);
         Until(() => Go("Canvas/ScoreLane/MissedRect").GetComponent<Image>().color.a > 0f, 1);
 

@@ -50,6 +50,7 @@ public class SongInfoStoreTests : DeviceTest
     [Fact]
     public void OldFavouritesMoveIntoTheSongTableOnce()
     {
+        new SongInfoDB().UpdateSongInfo(new SongInfo { songName = "Faded - Alan Walker", songUrl = Url, bestPoints = 30, bestStars = 4 });
         IDbCommand create = DataBank.SqliteHelper.getInstance().getDbCommand();
         create.CommandText = "CREATE TABLE MusicCollectionList (songName TEXT, author_name TEXT, songUrl TEXT, preload_song TEXT)";
         create.ExecuteNonQuery();
@@ -63,6 +64,10 @@ public class SongInfoStoreTests : DeviceTest
         Assert.True(hot.isAlreadyCollected);
         Assert.Equal("Someone", hot.author_name);
         Assert.Equal(1, hot.preload_song);
+        Assert.True(db.GetSongInfo("Loops/Songs/Old One.mid").isAlreadyCollected);
+        SongInfo scored = db.GetSongInfo(Url);
+        Assert.Equal(30, scored.bestPoints);
+        Assert.Equal(4, scored.bestStars);
 
         db.UpdateSongCollectState("Loops/Songs/Old One.mid", false);
         SQLiteSingleton.Release();

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityWebRequest: a real HTTP GET on a background thread with Mono's web
-// client, which honours the http_proxy setting. A coroutine waits on SendWebRequest's operation.
+// client, which honours the http_proxy setting; an offline device (DEVICE_NETWORK=none) ends as a
+// network error without a request. A coroutine waits on SendWebRequest's operation.
 using System;
 using System.IO;
 using System.Net;
@@ -59,6 +60,12 @@ namespace UnityEngine.Networking
 
         void Fetch()
         {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                isNetworkError = true;
+                error = "Cannot resolve destination host";
+                return;
+            }
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);

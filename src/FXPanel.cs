@@ -117,7 +117,7 @@ public class FXPanel : MonoBehaviour
 
     Quaternion CalcQuaternionByDistorEQBandWidth(float _value)
     {
-        float fEuler = 360f * _value / 8000f;
+        float fEuler = 360f * (_value - 100) / 7900f;
         if (fEuler > 180f)
         {
             fEuler = 360 - fEuler;
@@ -138,7 +138,7 @@ public class FXPanel : MonoBehaviour
 
     Quaternion CalcQuaternionByDistorLowPassCutOff(float _value)
     {
-        float fEuler = 360f * _value / 8000f;
+        float fEuler = 360f * (_value - 100) / 7900f;
         if (fEuler > 180f)
         {
             fEuler = 360 - fEuler;
@@ -318,7 +318,7 @@ public class FXPanel : MonoBehaviour
 
     Quaternion CalcQuaternionByEchoDelay(float _value)
     {
-        float fEuler = 360 * _value / 2000;
+        float fEuler = 360 * (_value - 1) / 1999;
         if (fEuler > 180)
         {
             fEuler = 360 - fEuler;

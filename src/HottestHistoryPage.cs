@@ -97,6 +97,11 @@ public class HottestHistoryPage : MonoBehaviour
     private void OnDisable()
     {
         dismissloadingAnimation();
+        // A download stopped with the page is released here; OnEnable makes it again.
+        if (isDownloading)
+        {
+            m_webRequest.Dispose();
+        }
     }
 
     private void ScrollChanged(float arg0)
@@ -104,7 +109,10 @@ public class HottestHistoryPage : MonoBehaviour
         if (scrollbar.value <= 0.001f && !isDownloading)
         {
             Debug.Log("滚动到底部 ");
-            currentPage++;
+            if (lastTimeLoadSuccess)
+            {
+                currentPage++;
+            }
             StartCoroutine(DownloadSongsList(BuildUrl(currentPage)));
         }
         else if (scrollbar.value >= 0.999f)
@@ -125,6 +133,7 @@ public class HottestHistoryPage : MonoBehaviour
             item.isShowCollectionIcon = true;
 
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
+            string plainName = hottest.name;
             try
             {
                 hottest.name = hottest.name.Replace("-", "+");
@@ -156,9 +165,9 @@ public class HottestHistoryPage : MonoBehaviour
             {
                 Debug.LogWarning("Exception " + e);
                 Debug.LogWarning("hottest.name=" + hottest.name);
-                item.songName = hottest.name;
-                itemObj.transform.Find("Title").GetComponent<Text>().text = hottest.name;
-                item.fileRelativePath = SONGS_FOLDER + ToFileName(hottest.name) + ".mid";
+                item.songName = plainName;
+                itemObj.transform.Find("Title").GetComponent<Text>().text = plainName;
+                item.fileRelativePath = SONGS_FOLDER + ToFileName(plainName) + ".mid";
             }
 
             itemObj.transform.Find("AuthorName").GetComponent<LeanLocalizedText>().SetArg(hottest.user_name, 0);
@@ -202,13 +211,14 @@ public class HottestHistoryPage : MonoBehaviour
     }
 
     GameObject loadingAnimation;
+    UnityWebRequest m_webRequest;
     public IEnumerator DownloadSongsList(string url)
     {
         lastTimeLoadSuccess = false;
         isDownloading = true;
         showloadingAnimation();
         Debug.LogWarning("DownloadSongs= " + url);
-        using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
+        using (UnityWebRequest webRequest = m_webRequest = UnityWebRequest.Get(url))
         {
             webRequest.timeout = 30;
             yield return webRequest.SendWebRequest();
@@ -219,7 +229,16 @@ public class HottestHistoryPage : MonoBehaviour
             }
             else if (this.isActiveAndEnabled)
             {
-                WalkBandHotData walkBandData = JsonUtility.FromJson<WalkBandHotData>(webRequest.downloadHandler.text);
+                WalkBandHotData walkBandData;
+                try
+                {
+                    walkBandData = JsonUtility.FromJson<WalkBandHotData>(webRequest.downloadHandler.text);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("DownloadSongs: Error: " + e.Message);
+                    walkBandData = new WalkBandHotData();
+                }
                 if (walkBandData.code == 200)
                 {
                     HottestHistoryData hottestHistoryData = walkBandData.data;

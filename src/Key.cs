@@ -19,6 +19,8 @@ public class Key : MonoBehaviour
     public Sprite KeyUpSprite2D;
 
     private bool isPressed;
+    // The note a press started; an octave change while pressed must not change what is stopped.
+    private int soundingNoteID;
 
     private void Awake()
     {
@@ -71,6 +73,7 @@ public class Key : MonoBehaviour
         {
             isPressed = true;
             this.KeyboardController.KeyDownAnimation(KeyNoteID);
+            soundingNoteID = KeyNoteID;
             this.KeyboardController.PlaySound(KeyNoteID, 127);
         }
     }
@@ -82,7 +85,7 @@ public class Key : MonoBehaviour
         {
             isPressed = false;
             this.KeyboardController.KeyUpAnimation(KeyNoteID);
-            this.KeyboardController.StopSound(KeyNoteID);
+            this.KeyboardController.StopSound(soundingNoteID);
         }
     }
 
@@ -94,6 +97,7 @@ public class Key : MonoBehaviour
         {
             isPressed = true;
             this.KeyboardController.KeyDownAnimation(KeyNoteID);
+            soundingNoteID = KeyNoteID;
             this.KeyboardController.PlaySound(KeyNoteID, 127);
         }
     }
@@ -105,7 +109,7 @@ public class Key : MonoBehaviour
         {
             isPressed = false;
             this.KeyboardController.KeyUpAnimation(KeyNoteID);
-            this.KeyboardController.StopSound(KeyNoteID);
+            this.KeyboardController.StopSound(soundingNoteID);
         }
     }
 

@@ -108,6 +108,12 @@ public class MainMenuController : MonoBehaviour
         FirebaseMessaging.MessageReceived += OnMessageReceived;
     }
 
+    void OnDestroy()
+    {
+        FirebaseMessaging.TokenReceived -= OnTokenReceived;
+        FirebaseMessaging.MessageReceived -= OnMessageReceived;
+    }
+
     public void OnTokenReceived(object sender, TokenReceivedEventArgs token)
     {
         Debug.Log("Received Registration Token: " + token.Token);

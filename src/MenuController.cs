@@ -146,19 +146,20 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
         if (drumkitController.recordController.isStartRecording())
         {
             drumkitController.recordController.stopRecord();
-            string day = DateTime.Now.Year + "." +
-                ((DateTime.Now.Month < 10)
-                    ? "0" + DateTime.Now.Month
-                    : "" + DateTime.Now.Month)
+            DateTime now = DateTime.Now;
+            string day = now.Year + "." +
+                ((now.Month < 10)
+                    ? "0" + now.Month
+                    : "" + now.Month)
                 + "." +
-                ((DateTime.Now.Day < 10) ? "0" + DateTime.Now.Day : "" + DateTime.Now.Day)
+                ((now.Day < 10) ? "0" + now.Day : "" + now.Day)
                 + "-" +
-                ((DateTime.Now.Hour < 10) ? "0" + DateTime.Now.Hour : "" + DateTime.Now.Hour) +
+                ((now.Hour < 10) ? "0" + now.Hour : "" + now.Hour) +
                 "." +
-                ((DateTime.Now.Minute < 10) ? "0" + DateTime.Now.Minute
-                : "" + DateTime.Now.Minute)
+                ((now.Minute < 10) ? "0" + now.Minute
+                : "" + now.Minute)
                 + "." +
-                ((DateTime.Now.Second < 10) ? "0" + DateTime.Now.Second : "" + DateTime.Now.Second);
+                ((now.Second < 10) ? "0" + now.Second : "" + now.Second);
             mRecordName = day;
             drumkitController.recordController.saveRecordFile(mRecordName);
             StopCoroutine("RecordTime");
@@ -192,19 +193,20 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
             Button_Record.transform.Find("Time").gameObject.SetActive(false);
             StopCoroutine("RecordTime");
             SavePanel.SetActive(true);
-            mRecordName = DateTime.Now.Year + "." +
-                 ((DateTime.Now.Month < 10)
-                     ? "0" + (DateTime.Now.Month)
-                     : "" + (DateTime.Now.Month))
+            DateTime now = DateTime.Now;
+            mRecordName = now.Year + "." +
+                 ((now.Month < 10)
+                     ? "0" + (now.Month)
+                     : "" + (now.Month))
                  + "." +
-                 ((DateTime.Now.Day < 10) ? "0" + (DateTime.Now.Day) : "" + (DateTime.Now.Day))
+                 ((now.Day < 10) ? "0" + (now.Day) : "" + (now.Day))
                  + "-" +
-                 ((DateTime.Now.Hour < 10) ? "0" + (DateTime.Now.Hour) : "" + (DateTime.Now.Hour)) +
+                 ((now.Hour < 10) ? "0" + (now.Hour) : "" + (now.Hour)) +
                  "." +
-                 ((DateTime.Now.Minute < 10) ? "0" + (DateTime.Now.Minute)
-                 : "" + System.DateTime.Now.Minute)
+                 ((now.Minute < 10) ? "0" + (now.Minute)
+                 : "" + now.Minute)
                  + "." +
-                 ((DateTime.Now.Second < 10) ? "0" + (DateTime.Now.Second) : "" + (DateTime.Now.Second));
+                 ((now.Second < 10) ? "0" + (now.Second) : "" + (now.Second));
             SavePanel.transform.Find("SaveBG/InputField/Placeholder").GetComponent<Text>().text =
                 mRecordName;
             SavePanel.transform.Find("SaveBG/InputField").GetComponent<InputField>().text = "";

@@ -95,6 +95,7 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
     }
 
     public void Restart(bool scoreMode = false) {
+        mScoreMode = scoreMode;
         OnPlaybackStart();
 
 

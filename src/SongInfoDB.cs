@@ -260,6 +260,10 @@ public class SongInfoDB
         }
         if (isKeytOK)
         {
+            if (updatekey.Equals(KEY_ALREADY_COLLECTED))
+            {
+                updatevalue = updatevalue.ToLower().Equals("false") ? "0" : "1";
+            }
             updatevalue = DataBank.SqliteHelper.sqliteEscape(updatevalue);
             IDbCommand cmnd = DataBank.SqliteHelper.getInstance().getDbCommand();
             cmnd.CommandText = "UPDATE " + TABLE_NAME + " SET " + updatekey + "= '" + updatevalue + "' WHERE " + " "

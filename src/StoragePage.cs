@@ -28,7 +28,7 @@ public class StoragePage : MonoBehaviour
     }
     void CreatList(List<string> list, string dir)
     {
-        Item[] items = Content.GetComponentsInChildren<Item>();
+        Item[] items = Content.GetComponentsInChildren<Item>(true);
         foreach (Item item in items)
         {
             Destroy(item.gameObject);

@@ -37,6 +37,19 @@ public class TunesPanel : MonoBehaviour
         refreshState = true;
     }
 
+    // Hiding the panel stops a download coroutine; its loading view, timer and request go with it.
+    private void OnDisable()
+    {
+        if (isLoadingPlugin)
+        {
+            isLoadingPlugin = false;
+            CancelInvoke("LoadingProgressTimer");
+            DismissLoadingView();
+            m_webRequest.Dispose();
+            m_webRequest = null;
+        }
+    }
+
     public void OnDrumToggleValueChanged(bool toggled)
     {
         if (toggled)

@@ -246,7 +246,7 @@ public class InstrumentTests : DeviceTest
         Assert.Equal(0.8f, Get<Slider>(FX + "Echo/WetDry").value, 4);
         Assert.Equal(0.5f, Get<Slider>(FX + "Reverb/Mix").value, 4);
         Assert.Equal(delay.ToString("0.0") + "ms", Get<Text>(FX + "Echo/DelayText").text);
-        Assert.Equal(360f - 360f * delay / 2000f, Find(FX + "Echo/Delay").transform.eulerAngles.z, 1);
+        Assert.Equal(360f - 360f * (delay - 1) / 1999f, Find(FX + "Echo/Delay").transform.eulerAngles.z, 1);
         Assert.Contains("SoundEngine: Echo on", Sounds);
         Assert.Contains("SoundEngine: Reverb on", Sounds);
         AssertNoErrors();

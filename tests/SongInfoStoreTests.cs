@@ -41,10 +41,12 @@ public class SongInfoStoreTests : DeviceTest
         db.UpdateSongInfo(new SongInfo { songName = "C", songUrl = "c.mid" });
         db.UpdateSongCollectState("a.mid", false);
         db.UpdateSongCollectState("d.mid", true);
+        new SongInfoDB().UpdateSongInfo("c.mid", SongInfoDB.KEY_ALREADY_COLLECTED, "True");
 
-        Assert.Equal(new[] { "b.mid", "d.mid" }, db.GetSongInfoCollectList().Select(s => s.songUrl).OrderBy(u => u));
+        Assert.Equal(new[] { "b.mid", "c.mid", "d.mid" }, db.GetSongInfoCollectList().Select(s => s.songUrl).OrderBy(u => u));
         Assert.False(db.GetSongInfoCollectedState("a.mid"));
         Assert.True(db.GetSongInfoCollectedState("b.mid"));
+        Assert.True(db.GetSongInfoCollectedState("c.mid"));
     }
 
     [Fact]

@@ -308,9 +308,27 @@ public class SongsTests : DeviceTest
         Assert.True(Commands.Find("Canvas/SubscribePanel").activeInHierarchy);
         Assert.False(File.Exists(saved));
 
+        var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         try
         {
             SetPaid(true);
+            // A download cut off by hiding the panel leaves no loading view and does not block the next.
+            string proxy = Environment.GetEnvironmentVariable("http_proxy");
+            silent.Start();
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+            Do("click " + Tunes + "Picker/Content/Tune3");
+            Assert.NotNull(Host.FindPath("Canvas/Loading(Clone)"));
+            Do("key escape");
+            Do("wait 0.6");
+            Do("key escape");
+            Do("wait 0.6");
+            Assert.False(Commands.Find("Canvas/TunesPanel").activeSelf);
+            Assert.Null(Host.FindPath("Canvas/Loading(Clone)"));
+            Environment.SetEnvironmentVariable("http_proxy", proxy);
+            Do("click Canvas/Panel_Menu/GameUI/Button_Tune");
+            Do("click " + Tunes + "Toggles/TopKey");
+            Frames();
+
             ClearLog();
             Do("click " + Tunes + "Picker/Content/Tune3");
             Text progress = Commands.Find("Canvas/Loading(Clone)/Text").GetComponent<Text>();
@@ -335,6 +353,7 @@ public class SongsTests : DeviceTest
         finally
         {
             SetPaid(false);
+            silent.Stop();
         }
         AssertNoErrors();
     }

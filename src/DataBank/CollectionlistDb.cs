@@ -54,7 +54,7 @@ namespace DataBank
                 {
                     IDbCommand dbcmd = SqliteHelper.getInstance().getDbCommand();
                     dbcmd.CommandText = "select " + listKey[i] + " from " + TABLE_NAME;
-                    dbcmd.ExecuteReader();
+                    dbcmd.ExecuteReader().Close();
                     Debug.LogWarning(TAG + " key已经存在 ");
                 }
                 catch (Exception e)
@@ -131,9 +131,9 @@ namespace DataBank
                 _musicCollections.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
                 _musicCollections.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
                 _musicCollections.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
-                // The column must hold an integer string such as "1"; a NULL reads as an empty
-                // string, and int.Parse then throws.
-                _musicCollections.preload_song=int.Parse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString());
+                // The column holds an integer string such as "1"; a NULL (as a migration leaves
+                // it) or other text reads as 0.
+                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out _musicCollections.preload_song);
                 
                 CollectionLists.list.Add(_musicCollections);
             }
@@ -160,7 +160,7 @@ namespace DataBank
                 _musicCollections.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
                 _musicCollections.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
                 _musicCollections.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
-                _musicCollections.preload_song=int.Parse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString());
+                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out _musicCollections.preload_song);
             }
 
             if (reader != null)

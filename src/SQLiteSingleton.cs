@@ -39,8 +39,7 @@ public class SQLiteSingleton
     {
         if (collectionlistDb != null)
         {
-            bool isExistCollectionTable = collectionlistDb.IsExistCollectionTable();
-            if (isExistCollectionTable)
+            if (collectionlistDb.IsExistCollectionTable())
             {
                 CollectionList collectionList = collectionlistDb.GetCollectionList();
                 UnityEngine.Debug.LogWarning("表格存在 collectionList=" + collectionList);

@@ -91,42 +91,42 @@ public class SettingsPanelController : MonoBehaviour
     {
         // Truncates rather than rounds: progress 0.5 gives 63.5, saved as 63. A full slider gives
         // 127, which fits in a byte.
-        int velocity = (int)(progress * 127);
+        int volume = (int)(progress * 127);
 
-        Debug.Log("top keyboard volume: " + velocity);
+        Debug.Log("top keyboard volume: " + volume);
 
-        PlayerPrefs.SetInt("volume_top_key", velocity);
+        PlayerPrefs.SetInt("volume_top_key", volume);
 
-        TopKeyboardController.OnVolumeChange((byte)velocity);
+        TopKeyboardController.OnVolumeChange((byte)volume);
     }
 
     void OnBottomKeyVolumeChange(float progress)
     {
-        int velocity = (int)(progress * 127);
-        Debug.Log("bottom keyboard volume: " + velocity);
+        int volume = (int)(progress * 127);
+        Debug.Log("bottom keyboard volume: " + volume);
 
-        PlayerPrefs.SetInt("volume_bottom_key", velocity);
+        PlayerPrefs.SetInt("volume_bottom_key", volume);
 
         // The value is saved even when the bottom keyboard's sounds are not loaded; only the live
         // update is skipped.
         if (BottomKeyboardController.IsSoundLoaded())
         {
-            BottomKeyboardController.OnVolumeChange((byte)velocity);
+            BottomKeyboardController.OnVolumeChange((byte)volume);
         }
     }
 
     void OnDrumVolumeChange(float progress)
     {
-        int velocity = (int)(progress * 127);
+        int volume = (int)(progress * 127);
 
-        Debug.Log("top drum volume: " + velocity);
+        Debug.Log("top drum volume: " + volume);
 
-        PlayerPrefs.SetInt("volume_drum", velocity);
+        PlayerPrefs.SetInt("volume_drum", volume);
 
         // When the drum kit is inactive in the hierarchy, only the PlayerPrefs value changes.
         if (mDrumkitController.gameObject.activeInHierarchy)
         {
-            mDrumkitController.OnVolumeChange((byte)velocity);
+            mDrumkitController.OnVolumeChange((byte)volume);
         }
     }
 
@@ -139,15 +139,15 @@ public class SettingsPanelController : MonoBehaviour
     {
         switch (channel)
         {
-            case 0:
+            case KeyboardController.TOP_KEYBOARD_CHANNEL:
                 PlayerPrefs.SetInt("volume_top_key", value);
                 TopKeyboardSlider.value = value / 127.0f;
                 break;
-            case 1:
+            case KeyboardController.BOTTOM_KEYBOARD_CHANNEL:
                 PlayerPrefs.SetInt("volume_bottom_key", value);
                 BottomKeyboardSlider.value = value / 127.0f;
                 break;
-            case 9:
+            case DrumkitController.DRUMKIT_CHANNEL:
                 PlayerPrefs.SetInt("volume_drum", value);
                 DrumSlider.value = value / 127.0f;
                 break;

@@ -200,8 +200,7 @@ public class SongInfoDB
             return;
         }
         IDbCommand cmnd = DataBank.SqliteHelper.getInstance().getDbCommand();
-        int v = (updatevalue) ? 1 : 0;
-        cmnd.CommandText = "UPDATE " + TABLE_NAME + " SET " + updatekey + "= '" + v + "'"
+        cmnd.CommandText = "UPDATE " + TABLE_NAME + " SET " + updatekey + "= '" + (updatevalue ? 1 : 0) + "'"
         + " WHERE " + " " + SongInfoDB.KEY_SONG_URL + "= '" + DataBank.SqliteHelper.sqliteEscape(songUrl) + "' ";
         Debug.LogWarning(TAG + "UpdateSongInfo= " + cmnd.CommandText);
         cmnd.ExecuteNonQuery();

@@ -122,20 +122,20 @@ namespace DataBank
         /// </summary>
         public CollectionList GetCollectionList()
         {
-            CollectionList CollectionLists = new CollectionList();
+            CollectionList collectionList = new CollectionList();
             IDataReader reader = SqliteHelper.getInstance().getAllData(TABLE_NAME);
             while (reader.Read())
             {
-                MusicCollection _musicCollections = new MusicCollection();
+                MusicCollection musicCollection = new MusicCollection();
                 
-                _musicCollections.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
-                _musicCollections.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
-                _musicCollections.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
+                musicCollection.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
+                musicCollection.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
+                musicCollection.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
                 // The column holds an integer string such as "1"; a NULL (as a migration leaves
                 // it) or other text reads as 0.
-                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out _musicCollections.preload_song);
+                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out musicCollection.preload_song);
                 
-                CollectionLists.list.Add(_musicCollections);
+                collectionList.list.Add(musicCollection);
             }
 
             if (reader != null)
@@ -143,7 +143,7 @@ namespace DataBank
                 reader.Close();
             }
 
-            return CollectionLists;
+            return collectionList;
         }
         /// <summary>
         /// Reads only the first matching row and returns null when none matches, and callers use
@@ -152,15 +152,15 @@ namespace DataBank
         public MusicCollection GetMusicCollection(string songUrl)
         {
             IDataReader reader = getDataByString(songUrl);
-            MusicCollection _musicCollections = null;
+            MusicCollection musicCollection = null;
             if (reader.Read())
             {
-                 _musicCollections = new MusicCollection();
+                 musicCollection = new MusicCollection();
                 
-                _musicCollections.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
-                _musicCollections.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
-                _musicCollections.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
-                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out _musicCollections.preload_song);
+                musicCollection.songName = reader[reader.GetOrdinal(KEY_SONG_NAME)].ToString();
+                musicCollection.author_name=reader[reader.GetOrdinal(KEY_AUTHOR_NAME)].ToString();
+                musicCollection.songUrl=reader[reader.GetOrdinal(KEY_SONG_URL)].ToString();
+                int.TryParse(reader[reader.GetOrdinal(KEY_PRELOAD_SONG)].ToString(), out musicCollection.preload_song);
             }
 
             if (reader != null)
@@ -168,7 +168,7 @@ namespace DataBank
                 reader.Close();
             }
 
-            return _musicCollections;
+            return musicCollection;
         }
         
 

@@ -147,7 +147,7 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
         {
             drumkitController.recordController.stopRecord();
             DateTime now = DateTime.Now;
-            string day = now.Year + "." +
+            mRecordName = now.Year + "." +
                 ((now.Month < 10)
                     ? "0" + now.Month
                     : "" + now.Month)
@@ -160,7 +160,6 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
                 : "" + now.Minute)
                 + "." +
                 ((now.Second < 10) ? "0" + now.Second : "" + now.Second);
-            mRecordName = day;
             drumkitController.recordController.saveRecordFile(mRecordName);
             StopCoroutine("RecordTime");
             Button_Record.image.sprite = OverSprite;
@@ -267,9 +266,9 @@ public class MenuController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack
 
     void OnSaveClick()
     {
-        if ((SavePanel.transform.Find("SaveBG/InputField/Text").GetComponent<Text>().text).ToString() != "")
+        if (SavePanel.transform.Find("SaveBG/InputField/Text").GetComponent<Text>().text != "")
         {
-            mRecordName = (SavePanel.transform.Find("SaveBG/InputField/Text").GetComponent<Text>().text).ToString();
+            mRecordName = SavePanel.transform.Find("SaveBG/InputField/Text").GetComponent<Text>().text;
         }
 
         drumkitController.recordController.saveRecordFile(mRecordName);

@@ -2,7 +2,7 @@
  * Keeps a metronome tempo between 50 and 250 BPM, stores it in PlayerPrefs under "BPMValue", and
  * blinks the metronome button once per beat while the metronome is enabled. Start makes the tempo
  * label open a slider panel and the panel background close it. Slider moves and UpdateBpm both
- * feed _value, and every tempo change resets timer so the next beat starts from zero. Update
+ * feed _bpm, and every tempo change resets timer so the next beat starts from zero. Update
  * drives the blink from timer. Closing the panel passes the tempo to the recorder when it is
  * recording.
  */
@@ -26,7 +26,7 @@ public class MetronomeController : MonoBehaviour
     private Button BPMPanel_BG;
     private Button Button_Metronome;
 
-    private int _value;
+    private int _bpm;
     private float timer = 0;
 
     void Start()
@@ -47,11 +47,11 @@ public class MetronomeController : MonoBehaviour
         if (slider != null)
         {
             var mSlider = slider.gameObject.GetComponent<Slider>();
-            _value = PlayerPrefs.HasKey("BPMValue") ? PlayerPrefs.GetInt("BPMValue") : 120;
+            _bpm = PlayerPrefs.HasKey("BPMValue") ? PlayerPrefs.GetInt("BPMValue") : 120;
             // Maps the tempo to the slider's 0..1 range, the inverse of OnSliderValueChange: 120
             // BPM gives 70/200 = 0.35. Assigning Slider.value raises onValueChanged when the value
-            // differs, which refreshes _value and the label.
-            mSlider.value = (_value - 50) / 200f;
+            // differs, which refreshes _bpm and the label.
+            mSlider.value = (_bpm - 50) / 200f;
             timer = 0;
         }
     }
@@ -103,13 +103,13 @@ public class MetronomeController : MonoBehaviour
 
     public void UpdateBpm(int bpm)
     {
-        _value = bpm;
+        _bpm = bpm;
         PlayerPrefs.SetInt("BPMValue", bpm);
-        Text_Metronome.text = _value.ToString() + " bpm";
-        Debug.Log("update bpm by midi" + _value);
+        Text_Metronome.text = _bpm.ToString() + " bpm";
+        Debug.Log("update bpm by midi" + _bpm);
         timer = 0;
         // Re-reads the value just saved and moves the slider, which can rerun OnSliderValueChange
-        // and recompute _value from the slider position.
+        // and recompute _bpm from the slider position.
         InitBpmValue();
     }
 
@@ -117,10 +117,10 @@ public class MetronomeController : MonoBehaviour
     {
         // Inverse of the InitBpmValue mapping, rounded to the nearest integer: slider 0.35 gives
         // 70 + 0.5 = 70.5, truncated to 70, so 120 BPM. Slider 0 gives 50 and slider 1 gives 250.
-        _value = 50 + (int)(value * 200 + 0.5f);
-        PlayerPrefs.SetInt("BPMValue", _value);
-        Text_Metronome.text = _value.ToString() + " bpm";
-        Debug.Log("_value" + _value);
+        _bpm = 50 + (int)(value * 200 + 0.5f);
+        PlayerPrefs.SetInt("BPMValue", _bpm);
+        Text_Metronome.text = _bpm.ToString() + " bpm";
+        Debug.Log("_value" + _bpm);
         timer = 0;
     }
 
@@ -142,9 +142,9 @@ public class MetronomeController : MonoBehaviour
         // Subtracting the period instead of zeroing timer keeps the leftover time, so beats do not
         // drift with frame length. At 120 BPM the period is 0.5 s, and a frame that ends at 0.52 s
         // leaves timer at 0.02.
-        if (timer >= (60f / _value))
+        if (timer >= (60f / _bpm))
         {//节拍器
-            timer -= (60f / _value);
+            timer -= (60f / _bpm);
         }
 
     }

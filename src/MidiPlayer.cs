@@ -191,7 +191,7 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
             if (metronomeController != null) {
                 metronomeController.UpdateBpm(midiMessage.data2);
             }
-        } else if ((midiMessage.channel == 9)) {
+        } else if (midiMessage.channel == DrumkitController.DRUMKIT_CHANNEL) {
             midiMessage.data1 = DrumkitController.convertDrumNote(midiMessage.data1);
             //drum key trigger
             if (midiMessage.isNoteOn()) {
@@ -232,7 +232,7 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
                         }
                         else {
                             if (midiMessage.data1 == 7) {
-                                this.volumeController.UpdateVolumeValue(9,
+                                this.volumeController.UpdateVolumeValue(DrumkitController.DRUMKIT_CHANNEL,
                                     midiMessage.data2);
                                 drumkitController.OnVolumeChange(midiMessage.data2);
                             }
@@ -243,7 +243,7 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
                     }
                 }
             }
-        } else if (midiMessage.channel == 0
+        } else if (midiMessage.channel == KeyboardController.TOP_KEYBOARD_CHANNEL
                    ||
                    !bottomKeyboardController.IsSoundLoaded()) {
             if (midiMessage.isNoteOn()) {
@@ -263,7 +263,7 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
                     if (midiMessage.isCC()) {
                         if (midiMessage.data1 == 7) {
                             this.volumeController
-                                .UpdateVolumeValue(0, midiMessage.data2);
+                                .UpdateVolumeValue(KeyboardController.TOP_KEYBOARD_CHANNEL, midiMessage.data2);
                             this.topKeyboardController.OnVolumeChange(
                                 midiMessage.data2);
                         }
@@ -295,16 +295,16 @@ public class MidiPlayer : MonoBehaviour, MidiEventsRender {
                 else {
                     if (midiMessage.isCC()) {
                         if (midiMessage.data1 == 7
-                            && midiMessage.channel == 1) {
+                            && midiMessage.channel == KeyboardController.BOTTOM_KEYBOARD_CHANNEL) {
                             this.volumeController
-                                .UpdateVolumeValue(1, midiMessage.data2);
+                                .UpdateVolumeValue(KeyboardController.BOTTOM_KEYBOARD_CHANNEL, midiMessage.data2);
                             this.bottomKeyboardController.OnVolumeChange(
                                 midiMessage.data2);
                         }
                     }
                     else {
                         if (midiMessage.command == 224
-                            && midiMessage.channel == 1) {
+                            && midiMessage.channel == KeyboardController.BOTTOM_KEYBOARD_CHANNEL) {
                             this.bottomKeyboardController.PitchBend(
                                 midiMessage.data1,
                                 midiMessage.data2);

@@ -121,8 +121,7 @@ public class RecordDrumTuneAsMIDI : MonoBehaviour,IRecordOut
         // Example: "song" becomes persistentDataPath/Record/song.mid. If that file exists, the
         // method returns false and keeps the recorded events.
         fileName = fileName + REC_EXT_MID;
-        bool isExist = File.Exists(Application.persistentDataPath + RECORD_FOLDER + "/" + fileName);
-        if (isExist)
+        if (File.Exists(Application.persistentDataPath + RECORD_FOLDER + "/" + fileName))
         {
             return false;
         }
@@ -176,36 +175,36 @@ public class RecordDrumTuneAsMIDI : MonoBehaviour,IRecordOut
         _bottomPianoEventList = new List<MidiEvent>();
         _temposList = new List<TempoEvent>();
 
-        TempoEvent init1 = new TempoEvent((int)_MPPQ, 0);
-        _controlTrack.Add(init1);
+        TempoEvent initTempo = new TempoEvent((int)_MPPQ, 0);
+        _controlTrack.Add(initTempo);
 
         // Numerator 4 and a power-of-two denominator exponent of 2 give 4/4 time.
-        TimeSignatureEvent init2 = new TimeSignatureEvent(0, 4, 2, 0, 0);
-        _controlTrack.Add(init2);
+        TimeSignatureEvent initTimeSignature = new TimeSignatureEvent(0, 4, 2, 0, 0);
+        _controlTrack.Add(initTimeSignature);
 
         // Programs come from saved preferences, defaulting to 39 for the top keyboard and 8 for
         // the bottom. They sit at tick 0 so playback starts with the chosen sounds.
         var topPiano = PlayerPrefs.GetInt("TopKeyboardProgram", 39);
-        PatchChangeEvent init3 = new PatchChangeEvent(0L, TOP_KEYBOARD_CHANNEL, topPiano);
-        _topPianoEventList.Add(init3);
+        PatchChangeEvent initTopProgram = new PatchChangeEvent(0L, TOP_KEYBOARD_CHANNEL, topPiano);
+        _topPianoEventList.Add(initTopProgram);
 
         var bottomPiano = PlayerPrefs.GetInt("BottomKeyboardProgram", 8);
-        PatchChangeEvent init4 = new PatchChangeEvent(0L, BOTTOM_KEYBOARD_CHANNEL, bottomPiano);
-        _bottomPianoEventList.Add(init4);
+        PatchChangeEvent initBottomProgram = new PatchChangeEvent(0L, BOTTOM_KEYBOARD_CHANNEL, bottomPiano);
+        _bottomPianoEventList.Add(initBottomProgram);
 
         // Starting volumes default to 127 for drums, 120 for the top keyboard and 115 for the
         // bottom.
         int volume_drum = PlayerPrefs.GetInt("volume_drum", 127);
-        ControlChangeEvent initDrumVolume = new ControlChangeEvent(0L, DRUM_CHANNEL, (MidiController)MidiController.MainVolume, volume_drum);
+        ControlChangeEvent initDrumVolume = new ControlChangeEvent(0L, DRUM_CHANNEL, MidiController.MainVolume, volume_drum);
         _drumEventList.Add(initDrumVolume);
         int volume_top_key = PlayerPrefs.GetInt("volume_top_key", 120);
-        ControlChangeEvent initTopVolume = new ControlChangeEvent(0L, TOP_KEYBOARD_CHANNEL, (MidiController)MidiController.MainVolume, volume_top_key);
+        ControlChangeEvent initTopVolume = new ControlChangeEvent(0L, TOP_KEYBOARD_CHANNEL, MidiController.MainVolume, volume_top_key);
         _topPianoEventList.Add(initTopVolume);
         int volume_bottom_key = PlayerPrefs.GetInt("volume_bottom_key", 115);
-        ControlChangeEvent initBottomVolume = new ControlChangeEvent(0L, BOTTOM_KEYBOARD_CHANNEL, (MidiController)MidiController.MainVolume, volume_bottom_key);
+        ControlChangeEvent initBottomVolume = new ControlChangeEvent(0L, BOTTOM_KEYBOARD_CHANNEL, MidiController.MainVolume, volume_bottom_key);
         _bottomPianoEventList.Add(initBottomVolume);
         // The initial tempo also seeds the conversion list, so ticks start at the recorded tempo.
-        _temposList.Add(init1);
+        _temposList.Add(initTempo);
     }
     public bool isStartRecording()
     {
@@ -245,7 +244,7 @@ public class RecordDrumTuneAsMIDI : MonoBehaviour,IRecordOut
     }
 
     public void OnVolumeChange(int channel, int value) {
-        ControlChangeEvent e = new ControlChangeEvent(GetCurrentAbsoluteTime(), channel, (MidiController)MidiController.MainVolume, value);
+        ControlChangeEvent e = new ControlChangeEvent(GetCurrentAbsoluteTime(), channel, MidiController.MainVolume, value);
         if (channel == TOP_KEYBOARD_CHANNEL)
         {
             _topPianoEventList.Add(e);

@@ -26,12 +26,12 @@ public class CollectionPage : MonoBehaviour, UpdateItemViewInterface
         scrollRect.verticalNormalizedPosition = 1;
         foreach (var info in songInfos)
         {
-            var temp = Instantiate(ItemView);
-            temp.transform.SetParent(Content.transform);
-            temp.transform.localScale = Vector3.one;
-            temp.transform.localPosition = Vector3.zero;
-            temp.transform.Find("Text").GetComponent<Text>().text = info.songName;
-            var item = temp.GetComponent<Item>();
+            var itemObj = Instantiate(ItemView);
+            itemObj.transform.SetParent(Content.transform);
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = Vector3.zero;
+            itemObj.transform.Find("Text").GetComponent<Text>().text = info.songName;
+            var item = itemObj.GetComponent<Item>();
             item.songName = info.songName;
             item.author_name = info.author_name;
             item.isShowCollectionIcon = true;
@@ -53,7 +53,7 @@ public class CollectionPage : MonoBehaviour, UpdateItemViewInterface
             item.vip_song = songsPage.CheckCollectedSongIsLocked(info.songName, info.author_name);
             item.mFileType = Item.FILE_SONG;
             item.setUpdateItemViewInterface(this);
-            temp.SetActive(true);
+            itemObj.SetActive(true);
         }
         Content.SetLayoutVertical();
     }

@@ -80,7 +80,7 @@ public class HottestHistoryPage : MonoBehaviour
         string SONGS_FOLDER_PATH = Application.persistentDataPath + "/" + SONGS_FOLDER;
         if (!Directory.Exists(SONGS_FOLDER_PATH))
         {
-            DirectoryInfo di = Directory.CreateDirectory(SONGS_FOLDER_PATH);
+            Directory.CreateDirectory(SONGS_FOLDER_PATH);
         }
         currentPage = 1;
         StartCoroutine(DownloadSongsList(BuildUrl(currentPage)));
@@ -125,7 +125,7 @@ public class HottestHistoryPage : MonoBehaviour
     {
         foreach (var hottest in songData)
         {
-            GameObject itemObj = GameObject.Instantiate(ItemView) as GameObject;
+            GameObject itemObj = GameObject.Instantiate(ItemView);
             itemObj.transform.SetParent(Content.transform);
             itemObj.transform.localScale = Vector3.one;
             itemObj.transform.localPosition = Vector3.zero;
@@ -176,7 +176,7 @@ public class HottestHistoryPage : MonoBehaviour
             item.isNotFromStreamingAsset = true;
             item.preload_song = 1;
             item.vip_song = false;
-            item.mFileType = 0;
+            item.mFileType = Item.FILE_SONG;
             item.reward_ad_song = true;
             itemObj.SetActive(true);
         }

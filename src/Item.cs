@@ -105,10 +105,10 @@ public class Item : MonoBehaviour
             mItemLoadListener = beatpadController.GetComponent<BeatpadController>();
         }
         //请在付费项目使用付费项目ScoreModeMenuController
-        ScoreModeMenuController tmp = menuController.GetComponent<ScoreModeMenuController>();
-        if (tmp != null)
+        ScoreModeMenuController scoreModeMenuController = menuController.GetComponent<ScoreModeMenuController>();
+        if (scoreModeMenuController != null)
         {
-            mItemLoadListener = tmp;
+            mItemLoadListener = scoreModeMenuController;
         }
 
         //监理点击事件
@@ -204,10 +204,10 @@ public class Item : MonoBehaviour
                     return;
                 }
                 if(reward_ad_song && !VipController.IsVip()){      //观看视频下载
-                    GameObject go2 = GameObject.Find("AdmobController");
-                    if (go2 != null)
+                    GameObject admobController = GameObject.Find("AdmobController");
+                    if (admobController != null)
                     {
-                        mGoogleMobileAds = go2.GetComponent<GoogleMobileAdsScript>();
+                        mGoogleMobileAds = admobController.GetComponent<GoogleMobileAdsScript>();
                         if(mGoogleMobileAds.IsRewardAdLoaded()){
                             mGoogleMobileAds.ShowRewardAd((isReward) => {
                                 if(isReward){

@@ -31,22 +31,22 @@ public class LoopsPage : MonoBehaviour
         PageDown(buttons[0]);
     }
 
-    private void PageDown(GameObject _gameObject)
+    private void PageDown(GameObject pageButton)
     {
         if (CurrentPage == null)
         {
-            _gameObject.GetComponent<Image>().color = new Color(0.98f, 0.48f, 0.06f, 1);
-            CurrentPage = _gameObject;
+            pageButton.GetComponent<Image>().color = new Color(0.98f, 0.48f, 0.06f, 1);
+            CurrentPage = pageButton;
         }
-        else if (CurrentPage == _gameObject)
+        else if (CurrentPage == pageButton)
         {
             return;
         }
         else
         {
-            _gameObject.GetComponent<Image>().color = new Color(0.98f, 0.48f, 0.06f, 1);
+            pageButton.GetComponent<Image>().color = new Color(0.98f, 0.48f, 0.06f, 1);
             CurrentPage.GetComponent<Image>().color = new Color(0.98f, 0.48f, 0.06f, 0);
-            CurrentPage = _gameObject;
+            CurrentPage = pageButton;
         }
         
         CreatList();
@@ -55,9 +55,9 @@ public class LoopsPage : MonoBehaviour
     //创建列表
     private void CreatList()
     {
-        foreach (Item gameObject in Content.GetComponentsInChildren<Item>())
+        foreach (Item item in Content.GetComponentsInChildren<Item>())
         {
-            Destroy(gameObject.gameObject);
+            Destroy(item.gameObject);
         }
 
         scrollRect.verticalNormalizedPosition = 1;
@@ -67,24 +67,24 @@ public class LoopsPage : MonoBehaviour
         string[] files = SongsConfig.Instance().files[SongsConfig.Instance().SecondaryDirectorys[btnIndex]];
         for (int i = 0; i < files.Length; i++)
         {
-            GameObject fv = GameObject.Instantiate(ItemView) as GameObject;
-            fv.transform.SetParent(Content.transform);
-            fv.transform.localScale = Vector3.one;
-            fv.transform.localPosition = Vector3.zero;
+            GameObject itemObj = GameObject.Instantiate(ItemView);
+            itemObj.transform.SetParent(Content.transform);
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = Vector3.zero;
 
-            fv.transform.Find("Text").GetComponent<Text>().text = files[i];
+            itemObj.transform.Find("Text").GetComponent<Text>().text = files[i];
 
             if (btnIndex != -1)
             {
-                string first = SongsConfig.Instance().SecondaryDirectorys[btnIndex];
-                Item item = fv.GetComponent<Item>();
+                string directory = SongsConfig.Instance().SecondaryDirectorys[btnIndex];
+                Item item = itemObj.GetComponent<Item>();
                 item.songName = files[i];
-                item.fileRelativePath = "Loops/" + first + "/" + files[i] + ".mid";
+                item.fileRelativePath = "Loops/" + directory + "/" + files[i] + ".mid";
                 item.isNotFromStreamingAsset = false;
                 item.mFileType = Item.FILE_LOOP;
             }
 
-            fv.SetActive(true);
+            itemObj.SetActive(true);
         }
 
         //重绘Content

@@ -29,29 +29,28 @@ public class RecordPage : MonoBehaviour
         scrollRect.verticalNormalizedPosition = 1;
         for (int i = 0; i < paths.Count; i++)
         {
-            GameObject temp = Instantiate(ItemView);
-            temp.SetActive(true); //自己添加的
-            temp.transform.SetParent(Content.transform);
-            temp.transform.localScale = Vector3.one;
-            temp.transform.localPosition = Vector3.zero;
+            GameObject itemObj = Instantiate(ItemView);
+            itemObj.SetActive(true);
+            itemObj.transform.SetParent(Content.transform);
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = Vector3.zero;
 
-            string tem = paths[i];
-            int slashIndex = tem.IndexOf('/');
-            tem = tem.Substring(slashIndex + 1); //去掉路径 record前缀
-            Debug.Log("tems " + tem);
+            string recordName = paths[i];
+            int slashIndex = recordName.IndexOf('/');
+            recordName = recordName.Substring(slashIndex + 1); //去掉路径 record前缀
+            Debug.Log("tems " + recordName);
 
-            int pointIndex = tem.LastIndexOf(".");//后缀前的最后个点
+            int pointIndex = recordName.LastIndexOf(".");//后缀前的最后个点
 
-            tem = tem.Remove(pointIndex);
-            Debug.Log("tems  " + tem);
+            recordName = recordName.Remove(pointIndex);
+            Debug.Log("tems  " + recordName);
 
-            temp.transform.Find("Text").GetComponent<Text>().text = tem;
+            itemObj.transform.Find("Text").GetComponent<Text>().text = recordName;
 
-            string loop = SongsConfig.Instance().SecondaryDirectorys[SongsConfig.Instance().SecondaryDirectorys.Length - 1];
-            Item item = temp.GetComponent<Item>();
+            Item item = itemObj.GetComponent<Item>();
             item.fileRelativePath = paths[i];
             item.isNotFromStreamingAsset = true;
-            item.mFileType = 2;//类型是record
+            item.mFileType = Item.FILE_RECORD;//类型是record
         }
         Content.SetLayoutVertical();
     }

@@ -59,19 +59,19 @@ public class SongsPage : MonoBehaviour
         scrollRect.verticalNormalizedPosition = 1;
         foreach (var data in songData)
         {
-            var temp = Instantiate(ItemView);
-            temp.transform.SetParent(Content.transform);
-            temp.transform.localScale = Vector3.one;
-            temp.transform.localPosition = Vector3.zero;
-            temp.transform.Find("Text").GetComponent<Text>().text = data.name;
-            temp.transform.Find("NewTag").gameObject.SetActive(data.isNew != 0);
-            var item = temp.GetComponent<Item>();
+            var itemObj = Instantiate(ItemView);
+            itemObj.transform.SetParent(Content.transform);
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = Vector3.zero;
+            itemObj.transform.Find("Text").GetComponent<Text>().text = data.name;
+            itemObj.transform.Find("NewTag").gameObject.SetActive(data.isNew != 0);
+            var item = itemObj.GetComponent<Item>();
             item.songName = data.name;
             item.isShowCollectionIcon = true;
             if (data.local == 0)
             {
-                var loop = SongsConfig.Instance().SecondaryDirectorys[SongsConfig.Instance().SecondaryDirectorys.Length - 1];
-                item.fileRelativePath = "Loops/" + loop + "/" + data.name + ".mid";
+                var songsDirectory = SongsConfig.Instance().SecondaryDirectorys[SongsConfig.Instance().SecondaryDirectorys.Length - 1];
+                item.fileRelativePath = "Loops/" + songsDirectory + "/" + data.name + ".mid";
                 item.isNotFromStreamingAsset = false;
             }
             else
@@ -86,8 +86,8 @@ public class SongsPage : MonoBehaviour
             item.reward_ad_song = RewardVideoSongController(data);
 
             item.vip_song = data.vip == 1;
-            item.mFileType = 0;//0 类型 是 songs
-            temp.SetActive(true);
+            item.mFileType = Item.FILE_SONG;//0 类型 是 songs
+            itemObj.SetActive(true);
         }
         Content.SetLayoutVertical();
     }

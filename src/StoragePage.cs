@@ -35,58 +35,58 @@ public class StoragePage : MonoBehaviour
         }
         scrollRect.verticalNormalizedPosition = 1;
 
-        GameObject temps = Instantiate(ItemView);
-        temps.transform.SetParent(Content.transform);
-        temps.transform.localScale = Vector3.one;
-        temps.transform.localPosition = Vector3.zero;
+        GameObject parentDirObj = Instantiate(ItemView);
+        parentDirObj.transform.SetParent(Content.transform);
+        parentDirObj.transform.localScale = Vector3.one;
+        parentDirObj.transform.localPosition = Vector3.zero;
 
-        temps.transform.Find("Text").GetComponent<Text>().text = "..";
-        temps.transform.Find("Play").gameObject.SetActive(false);
-        Item tempsItem = temps.GetComponent<Item>();
-        tempsItem.fileRelativePath = dir;
-        tempsItem.isNotFromStreamingAsset = true;
-        tempsItem.fileViewPosition = 0;
-        tempsItem.mFileType = 3;//按照类型3进行播放
+        parentDirObj.transform.Find("Text").GetComponent<Text>().text = "..";
+        parentDirObj.transform.Find("Play").gameObject.SetActive(false);
+        Item parentDirItem = parentDirObj.GetComponent<Item>();
+        parentDirItem.fileRelativePath = dir;
+        parentDirItem.isNotFromStreamingAsset = true;
+        parentDirItem.fileViewPosition = 0;
+        parentDirItem.mFileType = Item.FILE_FILESYSTEM;//按照类型3进行播放
         if (dir.Equals(SDCARD_PATH))
         {
-            temps.SetActive(false);
+            parentDirObj.SetActive(false);
         }
         else
         {
-            temps.SetActive(true);
+            parentDirObj.SetActive(true);
         }
 
 
 
         for (int i = 0; i < list.Count; i++)
         {
-            GameObject temp = Instantiate(ItemView);
-            temp.transform.SetParent(Content.transform);
-            temp.transform.localScale = Vector3.one;
-            temp.transform.localPosition = Vector3.zero;
+            GameObject itemObj = Instantiate(ItemView);
+            itemObj.transform.SetParent(Content.transform);
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = Vector3.zero;
 
 
             string filename = list[i].Substring(list[i].LastIndexOf("/", System.StringComparison.Ordinal) + 1);
-            temp.transform.Find("Text").GetComponent<Text>().text = filename;
-            Item item = temp.GetComponent<Item>();
+            itemObj.transform.Find("Text").GetComponent<Text>().text = filename;
+            Item item = itemObj.GetComponent<Item>();
             item.fileRelativePath = list[i];
             item.isNotFromStreamingAsset = true;
-            item.mFileType = 3;
+            item.mFileType = Item.FILE_FILESYSTEM;
             item.fileViewPosition = i + 1;
             if (filename.EndsWith(".mid", System.StringComparison.Ordinal))
             {
-                temp.transform.Find("StorageImage").GetComponent<Image>().sprite = itemMidImage;
-                temp.transform.Find("Play").gameObject.SetActive(true);
+                itemObj.transform.Find("StorageImage").GetComponent<Image>().sprite = itemMidImage;
+                itemObj.transform.Find("Play").gameObject.SetActive(true);
             }
             else
             {
-                temp.transform.Find("StorageImage").GetComponent<Image>().sprite = itemDirImage;
-                temp.transform.Find("Play").gameObject.SetActive(false);
+                itemObj.transform.Find("StorageImage").GetComponent<Image>().sprite = itemDirImage;
+                itemObj.transform.Find("Play").gameObject.SetActive(false);
             }
 
 
-            temp.transform.Find("StorageImage").gameObject.SetActive(true);
-            temp.SetActive(true);
+            itemObj.transform.Find("StorageImage").gameObject.SetActive(true);
+            itemObj.SetActive(true);
         }
         Content.SetLayoutVertical();
     }

@@ -523,8 +523,8 @@ public class TunesPanel : MonoBehaviour
         if (isLoadingPlugin && m_webRequest != null)
         {
             float progress = m_webRequest.downloadProgress;
-            int n = (int)(progress * 100);
-            showProgressLoad(n + "%");
+            int percent = (int)(progress * 100);
+            showProgressLoad(percent + "%");
         }
     }
 }

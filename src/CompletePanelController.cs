@@ -177,7 +177,7 @@ public class CompletePanelController : MonoBehaviour {
         }
         else
         {
-            mSongNameText.text = mCurrentSong.songName; ;
+            mSongNameText.text = mCurrentSong.songName;
         }
         // Called by method name after 1.0 s; by then all three star coroutines have begun, the
         // last at 0.9 s.

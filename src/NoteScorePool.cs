@@ -41,29 +41,29 @@ public class NoteScorePool : MonoBehaviour {
         noteScore._markedMissed = false;
         noteId = DrumkitController.convertDrumNote((byte)noteId);
         switch (noteId) {
-            case 35:
+            case DrumkitController.BASS_DRUM:
                 noteScore.SetImage(BassSprite);
                 noteScore.SetTailImage(BassTailSprite);
                 break;
-            case 46:
+            case DrumkitController.OPEN_HH:
                 noteScore.SetImage(HHSprite);
                 noteScore.SetTailImage(HHTailSprite);
                 break;
-            case 38:
+            case DrumkitController.SNARE_DRUM:
                 noteScore.SetImage(SnareSprite);
                 noteScore.SetTailImage(SnareTailSprite);
                 break;
-            case 50:
-            case 47:
-            case 43:
+            case DrumkitController.HIGH_TOM:
+            case DrumkitController.MID_TOM:
+            case DrumkitController.LOW_TOM:
                 noteScore.SetImage(TomSprite);
                 noteScore.SetTailImage(TomTailSprite);
                 break;
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 noteScore.SetImage(SplashSprite);
                 noteScore.SetTailImage(SplashTailSprite);
                 break;
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 noteScore.SetImage(RideSprite);
                 noteScore.SetTailImage(RideTailSprite);
                 break;

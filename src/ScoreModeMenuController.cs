@@ -227,7 +227,7 @@ public class ScoreModeMenuController : MenuController, Item.IItemLoadListener
 
                     // The hi-hat pad's note ID is 42 while idle and 46 while playing, switched
                     // here and in the playing case.
-                    HighHatDrumController.DrumNoteID = 42;
+                    HighHatDrumController.DrumNoteID = DrumkitController.CLOSE_HH;
                 }
                 break;
                 case Menu_State.STATE_PAUSE:
@@ -245,7 +245,7 @@ public class ScoreModeMenuController : MenuController, Item.IItemLoadListener
                     PauseBtn.gameObject.SetActive(true);
                     CompletePanel.SetActive(false);
 
-                    HighHatDrumController.DrumNoteID = 46;
+                    HighHatDrumController.DrumNoteID = DrumkitController.OPEN_HH;
 
                 }
                 break;
@@ -363,7 +363,7 @@ public class ScoreModeMenuController : MenuController, Item.IItemLoadListener
     {
         // Rounds to two decimals and stores the result in mSpeed as a side effect, which
         // OnSpeedChanged relies on. The label then reads "x0.73".
-        mSpeed = (float)Math.Round((double)speed, 2);
+        mSpeed = (float)Math.Round(speed, 2);
         mSpeedText.text = "x" + mSpeed;
     }
 

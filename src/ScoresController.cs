@@ -106,7 +106,7 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
         float progressValue = 0;
         if (mMidiPlayer.GetTotoalTime() != 0) {
             progressValue = (float)timeInMs /
-                            (float)mMidiPlayer.GetTotoalTime();
+                            mMidiPlayer.GetTotoalTime();
         }
 
         mProgressBar.value = progressValue;
@@ -114,7 +114,7 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
 
     public void OnPopulateNotes(List<MidiMessage> midiMessageList) {
         foreach (MidiMessage midiMessage in midiMessageList) {
-            if (midiMessage.channel == 9 && midiMessage.isNoteOn()
+            if (midiMessage.channel == DrumkitController.DRUMKIT_CHANNEL && midiMessage.isNoteOn()
                                          && FiltPlayableDrumNotes(
                                              midiMessage.data1)) {
                 GameObject noteScore =
@@ -178,9 +178,8 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
                     = noteScoreObj.GetComponent<NoteScore>()._midMessage;
                 if (!IsMidiMessageOutOfScreen(
                     noteScoreObj.gameObject.transform.position.x)) {
-                    int midiDelta = midiMessage.delta;
                     float newX = CalculatePositionByTime(currentTimeMills,
-                        midiDelta);
+                        midiMessage.delta);
                     float newY = CalculatePositionY(midiMessage);
 
                     // midiMessage in front of currenttimepointer(static) and disappear
@@ -319,23 +318,23 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
     float CalculatePositionY(MidiMessage midiMessage) {
         int noteDrumId = DrumkitController.convertDrumNote(midiMessage.data1);
         switch (noteDrumId) {
-            case 35:
+            case DrumkitController.BASS_DRUM:
                 return -52.5f;
-            case 46:
-            case 44:
-            case 42:
+            case DrumkitController.OPEN_HH:
+            case DrumkitController.PEDAL_HH:
+            case DrumkitController.CLOSE_HH:
                 return 90;
-            case 38:
+            case DrumkitController.SNARE_DRUM:
                 return 18.5f;
-            case 50:
+            case DrumkitController.HIGH_TOM:
                 return 52.5f;
-            case 47:
+            case DrumkitController.MID_TOM:
                 return 34.5f;
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 return 105.5f;
-            case 43:
+            case DrumkitController.LOW_TOM:
                 return -17.5f;
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 return 70f;
         }
 
@@ -345,14 +344,14 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
     public static bool FiltPlayableDrumNotes(byte note) {
         int realNote = DrumkitController.convertDrumNote(note);
         switch (realNote) {
-            case 35:
-            case 38:
-            case 43:
-            case 46:
-            case 47:
-            case 49:
-            case 50:
-            case 51:
+            case DrumkitController.BASS_DRUM:
+            case DrumkitController.SNARE_DRUM:
+            case DrumkitController.LOW_TOM:
+            case DrumkitController.OPEN_HH:
+            case DrumkitController.MID_TOM:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
+            case DrumkitController.HIGH_TOM:
+            case DrumkitController.RIDE_CYMBAL:
                 return true;
         }
 
@@ -450,7 +449,7 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
     }
 
     bool IsTomDrumId(int drumID) {
-        return drumID == 50 || drumID == 47 || drumID == 43;
+        return drumID == DrumkitController.HIGH_TOM || drumID == DrumkitController.MID_TOM || drumID == DrumkitController.LOW_TOM;
     }
 
 
@@ -586,19 +585,19 @@ public class ScoresController : MonoBehaviour, MidiPlayer.MidiPlayerCallBack, Dr
             //tom orange
             //Splash purple
             //ride light_green
-            case 35:
+            case DrumkitController.BASS_DRUM:
                 return new Color(0.75f, 0.71f, 0.1f);
-            case 46:
+            case DrumkitController.OPEN_HH:
                 return new Color(0.1f, 0.5f, 0.3f);
-            case 38:
+            case DrumkitController.SNARE_DRUM:
                 return new Color(0.87f, 0.62f, 0.58f);
-            case 50:
-            case 47:
-            case 43:
+            case DrumkitController.HIGH_TOM:
+            case DrumkitController.MID_TOM:
+            case DrumkitController.LOW_TOM:
                 return new Color(0.78f, 0.45f, 0.09f);
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 return new Color(0.75f, 0.46f, 0.79f);
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 return new Color(0.11f, 0.71f, 0.33f);
         }
 

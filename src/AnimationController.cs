@@ -78,54 +78,54 @@ public class AnimationController : MonoBehaviour, IAnimationInterface
     {
         switch (playID)
         {
-            case 35:
+            case DrumkitController.BASS_DRUM:
                 {
                     BassTomAnimator.PlayInFixedTime(BassTomAnimatorStateName, 0, 0);
                     break;
                 }
-            case 38:
+            case DrumkitController.SNARE_DRUM:
                 {
                     SnareAnimator.PlayInFixedTime(Snare_AnimatorStateName, 0, 0);
                     break;
                 }
             // IDs 42, 46 and 44 all drive the single hi-hat Animator with different states, so the
             // latest of them replaces whichever hi-hat state was playing.
-            case 42:
+            case DrumkitController.CLOSE_HH:
                 {
                     Hi_HatAnimator.PlayInFixedTime(Hi_Hat_ClosehandAnimatorStateName, 0, 0);
                     break;
                 }
-            case 43:
+            case DrumkitController.LOW_TOM:
                 {
                     FloorTomAnimator.PlayInFixedTime(FloorTom_AnimatorStateName, 0, 0);
                     break;
                 }
-            case 46:
+            case DrumkitController.OPEN_HH:
                 {
                     Hi_HatAnimator.PlayInFixedTime(Hi_Hat_handAnimatorStateName, 0, 0);
                     break;
                 }
-            case 47:
+            case DrumkitController.MID_TOM:
                 {
                     BassTom_Righttom_Animator.PlayInFixedTime(Bass_RightTomAnimatorStateName, 0, 0);
                     break;
                 }
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 {
                     SplashAnimator.PlayInFixedTime(Splash_AnimatorStateName, 0, 0);
                     break;
                 }
-            case 50:
+            case DrumkitController.HIGH_TOM:
                 {
                     BassTom_lefttom_Animator.PlayInFixedTime(Bass_LeftTomAnimatorStateName, 0, 0);
                     break;
                 }
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 {
                     RideAnimator.PlayInFixedTime(Ride_AnimatorStateName, 0, 0);
                     break;
                 }
-            case 44:
+            case DrumkitController.PEDAL_HH:
                 {
                     Hi_HatAnimator.PlayInFixedTime(Hi_Hat_PEDALAnimatorStateName, 0, 0);
                     break;

@@ -69,14 +69,14 @@ public class BeatpadAnimationController : MonoBehaviour, IAnimationInterface
         switch (playID)
         {
             // Kick Drum
-            case 35:
+            case DrumkitController.BASS_DRUM:
                 {
                     BassRender.color = getHexColor(0xD39BB9);
-                    RunningCoroutineDic[35] = StartCoroutine(ResetColor(35, BassRender, 0x5A3E4D));
+                    RunningCoroutineDic[DrumkitController.BASS_DRUM] = StartCoroutine(ResetColor(DrumkitController.BASS_DRUM, BassRender, 0x5A3E4D));
                     break;
                 }
             // Ride
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 {
                     // No fade starts here; the tile stays lit until the release of 51 fades it to
                     // the same base colour the kick tile uses.
@@ -84,68 +84,68 @@ public class BeatpadAnimationController : MonoBehaviour, IAnimationInterface
                     break;
                 }
             // Snare
-            case 38:
+            case DrumkitController.SNARE_DRUM:
                 {
                     SnareRender.color = getHexColor(0x5FB7C9);
-                    RunningCoroutineDic[38] = StartCoroutine(ResetColor(38, SnareRender, 0x2A565F));
+                    RunningCoroutineDic[DrumkitController.SNARE_DRUM] = StartCoroutine(ResetColor(DrumkitController.SNARE_DRUM, SnareRender, 0x2A565F));
                     break;
                 }
             // Low Tom
-            case 43:
+            case DrumkitController.LOW_TOM:
                 {
                     LowTomRender.color = getHexColor(0x5FB7C9);
                     break;
                 }
             // Closed Hi-Hat
-            case 42:
+            case DrumkitController.CLOSE_HH:
                 {
                     ClosedHHRender.color = getHexColor(0xC26B74);
-                    RunningCoroutineDic[42] = StartCoroutine(ResetColor(42, ClosedHHRender, 0x5A3135));
+                    RunningCoroutineDic[DrumkitController.CLOSE_HH] = StartCoroutine(ResetColor(DrumkitController.CLOSE_HH, ClosedHHRender, 0x5A3135));
                     break;
                 }
             // Open Hi-Hat
-            case 46:
+            case DrumkitController.OPEN_HH:
                 {
                     OpenHHRender.color = getHexColor(0xC26B74);
                     break;
                 }
             // Cowbell
-            case 56:
+            case DrumkitController.COWBELL:
                 {
                     CowbellRender.color = getHexColor(0x80C794);
-                    RunningCoroutineDic[56] = StartCoroutine(ResetColor(56, CowbellRender, 0x36563F));
+                    RunningCoroutineDic[DrumkitController.COWBELL] = StartCoroutine(ResetColor(DrumkitController.COWBELL, CowbellRender, 0x36563F));
                     break;
                 }
             // Mid Tom
-            case 47:
+            case DrumkitController.MID_TOM:
                 {
                     MidTomRender.color = getHexColor(0x80C794);
                     break;
                 }
             // Crash (Splash)
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 {
                     CrashSplashRender.color = getHexColor(0xE09E8D);
                     break;
                 }
             // Cabasa
-            case 69:
+            case DrumkitController.CABASA:
                 {
                     CabasaRender.color = getHexColor(0xE09E8D);
-                    RunningCoroutineDic[69] = StartCoroutine(ResetColor(69, CabasaRender, 0x593E37));
+                    RunningCoroutineDic[DrumkitController.CABASA] = StartCoroutine(ResetColor(DrumkitController.CABASA, CabasaRender, 0x593E37));
                     break;
                 }
             // High Tom
-            case 50:
+            case DrumkitController.HIGH_TOM:
                 {
                     HighTomRender.color = getHexColor(0xD0C38E);
                     break;
                 }
             // Clap
-            case 39:
+            case DrumkitController.CLAP:
                 {
                     ClapRender.color = getHexColor(0xD0C38E);
-                    RunningCoroutineDic[39] = StartCoroutine(ResetColor(39, ClapRender, 0x59533B));
+                    RunningCoroutineDic[DrumkitController.CLAP] = StartCoroutine(ResetColor(DrumkitController.CLAP, ClapRender, 0x59533B));
                     break;
                 }
             default:
@@ -177,39 +177,39 @@ public class BeatpadAnimationController : MonoBehaviour, IAnimationInterface
         switch (playID)
         {
             // Low Tom
-            case 43:
+            case DrumkitController.LOW_TOM:
                 {
-                    RunningCoroutineDic[43] = StartCoroutine(ResetColor(43, LowTomRender, 0x2A565F));
+                    RunningCoroutineDic[DrumkitController.LOW_TOM] = StartCoroutine(ResetColor(DrumkitController.LOW_TOM, LowTomRender, 0x2A565F));
                     break;
                 }
             // Open Hi-Hat
-            case 46:
+            case DrumkitController.OPEN_HH:
                 {
-                    RunningCoroutineDic[46] = StartCoroutine(ResetColor(46, OpenHHRender, 0x5A3135));
+                    RunningCoroutineDic[DrumkitController.OPEN_HH] = StartCoroutine(ResetColor(DrumkitController.OPEN_HH, OpenHHRender, 0x5A3135));
                     break;
                 }
             // Mid Tom
-            case 47:
+            case DrumkitController.MID_TOM:
                 {
-                    RunningCoroutineDic[47] = StartCoroutine(ResetColor(47, MidTomRender, 0x36563F));
+                    RunningCoroutineDic[DrumkitController.MID_TOM] = StartCoroutine(ResetColor(DrumkitController.MID_TOM, MidTomRender, 0x36563F));
                     break;
                 }
             // Crash (Splash)
-            case 49:
+            case DrumkitController.CRASH_SPLASH_CYMBAL:
                 {
-                    RunningCoroutineDic[49] = StartCoroutine(ResetColor(49, CrashSplashRender, 0x593E37));
+                    RunningCoroutineDic[DrumkitController.CRASH_SPLASH_CYMBAL] = StartCoroutine(ResetColor(DrumkitController.CRASH_SPLASH_CYMBAL, CrashSplashRender, 0x593E37));
                     break;
                 }
             // High Tom
-            case 50:
+            case DrumkitController.HIGH_TOM:
                 {
-                    RunningCoroutineDic[50] = StartCoroutine(ResetColor(50, HighTomRender, 0x59533B));
+                    RunningCoroutineDic[DrumkitController.HIGH_TOM] = StartCoroutine(ResetColor(DrumkitController.HIGH_TOM, HighTomRender, 0x59533B));
                     break;
                 }
             // Ride
-            case 51:
+            case DrumkitController.RIDE_CYMBAL:
                 {
-                    RunningCoroutineDic[51] = StartCoroutine(ResetColor(51, RideRender, 0x5A3E4D));
+                    RunningCoroutineDic[DrumkitController.RIDE_CYMBAL] = StartCoroutine(ResetColor(DrumkitController.RIDE_CYMBAL, RideRender, 0x5A3E4D));
                     break;
                 }
             default:
@@ -245,15 +245,15 @@ public class BeatpadAnimationController : MonoBehaviour, IAnimationInterface
     }
 
     /// <summary>
-    /// Reads the int as 0xRRGGBB: the top byte, held in b, becomes the Color's red component and
-    /// the low byte, held in r, its blue. Example: 0xD39BB9 gives 211/255 ≈ 0.83 red, 155/255 ≈
+    /// Reads the int as 0xRRGGBB: the top byte becomes the Color's red component and the low
+    /// byte its blue. Example: 0xD39BB9 gives 211/255 ≈ 0.83 red, 155/255 ≈
     /// 0.61 green and 185/255 ≈ 0.73 blue, with alpha at 1.
     /// </summary>
     public static Color getHexColor(int hex)
     {
-        var b = (hex >> 16 & 0xFF) / 255f;
+        var r = (hex >> 16 & 0xFF) / 255f;
         var g = (hex >> 8 & 0xFF) / 255f;
-        var r = (hex >> 0 & 0xFF) / 255f;
-        return new Color(b, g, r);
+        var b = (hex >> 0 & 0xFF) / 255f;
+        return new Color(r, g, b);
     }
 }

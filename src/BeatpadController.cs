@@ -21,7 +21,7 @@ public class BeatpadController : MonoBehaviour, Item.IItemLoadListener
 
     void Start()
     {
-        float resolutionRatio = ((float)Screen.width) / ((float)Screen.height);
+        float resolutionRatio = (float)Screen.width / Screen.height;
 
         Debug.Log("screen resolution ratio : " + resolutionRatio);
 

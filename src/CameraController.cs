@@ -122,14 +122,14 @@ public class CameraController : MonoBehaviour
             {
                 float moveStep = gesture.deltaPosition.x > 0 ? -0.1f : 0.1f;
 
-                Vector3 tmp = gameObject.transform.right.normalized;
-                gameObject.transform.position += new Vector3(tmp.x * moveStep, tmp.y * moveStep, tmp.z * moveStep);
+                Vector3 direction = gameObject.transform.right.normalized;
+                gameObject.transform.position += new Vector3(direction.x * moveStep, direction.y * moveStep, direction.z * moveStep);
             }
             else
             {
                 float cameraVerticalMoveStep = gesture.deltaPosition.y > 0 ? -0.07f : 0.07f;
-                Vector3 tmp = gameObject.transform.up.normalized;
-                gameObject.transform.position += new Vector3(tmp.x * cameraVerticalMoveStep, tmp.y * cameraVerticalMoveStep, tmp.z * cameraVerticalMoveStep);
+                Vector3 direction = gameObject.transform.up.normalized;
+                gameObject.transform.position += new Vector3(direction.x * cameraVerticalMoveStep, direction.y * cameraVerticalMoveStep, direction.z * cameraVerticalMoveStep);
             }
 
 

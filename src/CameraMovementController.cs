@@ -118,8 +118,8 @@ public class CameraMovementController : MonoBehaviour {
     public void OnPinch(Gesture gesture) { //push in and out
         if (Mathf.Abs(gesture.deltaPinch) >= 1) {
             float moveZ = gesture.deltaPinch / 320;
-            Vector3 speed = transform.forward.normalized;
-            CameraTarget = CameraTarget + new Vector3(speed.x * moveZ, speed.y * moveZ, speed.z * moveZ);
+            Vector3 direction = transform.forward.normalized;
+            CameraTarget = CameraTarget + new Vector3(direction.x * moveZ, direction.y * moveZ, direction.z * moveZ);
         }
     }
 
@@ -129,13 +129,13 @@ public class CameraMovementController : MonoBehaviour {
         if (gesture.deltaPosition.magnitude >= 1) {
             if (Mathf.Abs(gesture.deltaPosition.x) > Mathf.Abs(gesture.deltaPosition.y)) {
                 float x = gesture.deltaPosition.x / 320;
-                Vector3 speed = transform.right.normalized;
-                CameraTarget = CameraTarget - new Vector3(speed.x * x, speed.y * x, speed.z * x);
+                Vector3 direction = transform.right.normalized;
+                CameraTarget = CameraTarget - new Vector3(direction.x * x, direction.y * x, direction.z * x);
             }
             else {
                 float y = gesture.deltaPosition.y / 320;
-                Vector3 speed = transform.up.normalized;
-                CameraTarget = CameraTarget - new Vector3(speed.x * y, speed.y * y, speed.z * y);
+                Vector3 direction = transform.up.normalized;
+                CameraTarget = CameraTarget - new Vector3(direction.x * y, direction.y * y, direction.z * y);
             }
         }
     }

@@ -157,7 +157,7 @@ public class DrumkitController : MonoBehaviour, DrumkitControllerCallback
     {
         if (recordController != null && recordController.isStartRecording())
         {
-            recordController.addEvent(10, MidiCommandCode.NoteOn, DrumNoteID);
+            recordController.addEvent(RecordDrumTuneAsMIDI.DRUM_CHANNEL, MidiCommandCode.NoteOn, DrumNoteID);
         }
         if (velocity > 127)
         {
@@ -170,7 +170,7 @@ public class DrumkitController : MonoBehaviour, DrumkitControllerCallback
     {
         if (recordController != null && recordController.isStartRecording())
         {
-            recordController.addEvent(10, MidiCommandCode.NoteOff, DrumNoteID);
+            recordController.addEvent(RecordDrumTuneAsMIDI.DRUM_CHANNEL, MidiCommandCode.NoteOff, DrumNoteID);
         }
         mDrumPlayer.NoteOff(DrumNoteID);
     }
@@ -181,7 +181,7 @@ public class DrumkitController : MonoBehaviour, DrumkitControllerCallback
         {
             if (recordController != null && recordController.isStartRecording())
             {
-                recordController.OnVolumeChange(10, value);
+                recordController.OnVolumeChange(RecordDrumTuneAsMIDI.DRUM_CHANNEL, value);
             }
             mDrumPlayer.ControlChange((int)MidiController.MainVolume, value);
         }

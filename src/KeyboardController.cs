@@ -136,16 +136,16 @@ public class KeyboardController : MonoBehaviour {
         if (IsKeyboardVisible)
         {
             keys = new Key[61];
-            Key[] temp = GetComponentsInChildren<Key>();
+            Key[] childKeys = GetComponentsInChildren<Key>();
             // Exactly 61 Key children are required; their GetComponentsInChildren order sets the
             // pitch order.
-            if (temp.Length != 61)
+            if (childKeys.Length != 61)
             {
                 throw new System.Exception();
             }
             for (int i = 0; i < keys.Length; i++)
             {
-                keys[i] = temp[i];
+                keys[i] = childKeys[i];
                 // Example: with start 48, key 0 plays note 48 and key 60 plays note 108.
                 keys[i].NoteID = i + otaveStart;
                 keys[i].KeyboardController = this;
@@ -179,15 +179,14 @@ public class KeyboardController : MonoBehaviour {
 	}
 
     void UpdateKeyTag(int octaveStart) {
-        int sumTag = TagSprites.Length;
         int sumKey = KeyTags.Length;
 
-        // OctaveStart is a multiple of 12, so 36 gives index 2; label i uses sprite tag1 + i, so
-        // TagSprites needs at least tag1 + KeyTags.Length entries.
-        int tag1 = (octaveStart - octaveStart % 12) / 12 - 1;
+        // OctaveStart is a multiple of 12, so 36 gives index 2; label i uses sprite
+        // firstSpriteIndex + i, so TagSprites needs at least firstSpriteIndex + KeyTags.Length entries.
+        int firstSpriteIndex = (octaveStart - octaveStart % 12) / 12 - 1;
 
         for (int i = 0; i < sumKey; i++) {
-            KeyTags[i].sprite = TagSprites[tag1 + i];
+            KeyTags[i].sprite = TagSprites[firstSpriteIndex + i];
         } 
     }
     public bool IsSoundLoaded()

@@ -18,7 +18,7 @@ public class OctaveController : MonoBehaviour
         mPlusBtn.onClick.AddListener(() =>
             {
                 mTopKeyboards.PlusOctave();
-                mBottomKeyboards.PlusOctave();;
+                mBottomKeyboards.PlusOctave();
             });
 
         mMinusBtn.onClick.AddListener(() =>
